@@ -212,7 +212,7 @@ public class md_rain_sine : MonoBehaviour {
 
             if (aud1.pitch < 1)
             {
-                Debug.Log("aud1.pitch: " + aud1.pitch + ", which is " + (277.18 + ((1 - aud1.pitch) * 4417.6)) + "hz");
+                Debug.Log("aud1.pitch: " + aud1.pitch + ", which is " + (277.18 - ((1 - aud1.pitch) * 4417.6)) + "hz");
             }
 
             if (aud1.pitch == 1)
@@ -314,7 +314,7 @@ public class md_rain_sine : MonoBehaviour {
 
             if (aud2.pitch < 1)
             {
-                Debug.Log("aud2.pitch: " + aud2.pitch + ", which is " + (277.18 + ((1 - aud2.pitch) * 4417.6)) + "hz");
+                Debug.Log("aud2.pitch: " + aud2.pitch + ", which is " + (277.18 - ((1 - aud2.pitch) * 4417.6)) + "hz");
             }
 
             if (aud2.pitch == 1)
@@ -406,7 +406,7 @@ public class md_rain_sine : MonoBehaviour {
 
             if (aud3.pitch < 1)
             {
-                Debug.Log("aud3.pitch: " + aud3.pitch + ", which is " + (277.18 + ((1 - aud3.pitch) * 4417.6)) + "hz");
+                Debug.Log("aud3.pitch: " + aud3.pitch + ", which is " + (277.18 - ((1 - aud3.pitch) * 4417.6)) + "hz");
             }
 
             if (aud3.pitch == 1)
@@ -506,7 +506,7 @@ public class md_rain_sine : MonoBehaviour {
 
             if (aud4.pitch < 1)
             {
-                Debug.Log("aud4.pitch: " + aud4.pitch + ", which is " + (277.18 + ((1 - aud4.pitch) * 4417.6)) + "hz");
+                Debug.Log("aud4.pitch: " + aud4.pitch + ", which is " + (277.18 - ((1 - aud4.pitch) * 4417.6)) + "hz");
             }
 
             if (aud4.pitch == 1)
