@@ -179,9 +179,9 @@ public class md_rain_sine : MonoBehaviour {
 
   
 
-            int wordSelect = Random.Range(0, 2);
+            int pitchDirection = Random.Range(0, 2);
 
-            if (wordSelect == 0)
+            if (pitchDirection == 0)
             {
 
                 pitchInc = -(oneHertz * Random.Range(7, 14));
@@ -189,7 +189,7 @@ public class md_rain_sine : MonoBehaviour {
 
             else
 
-            if (wordSelect == 1)
+            if (pitchDirection == 1)
             {
                 pitchInc = oneHertz * Random.Range(7, 14);
             }
@@ -288,9 +288,9 @@ public class md_rain_sine : MonoBehaviour {
 
 
 
-            int wordSelect = Random.Range(0, 2);
+            int pitchDirection = Random.Range(0, 2);
 
-            if (wordSelect == 0)
+            if (pitchDirection == 0)
             {
 
                 pitchInc = -(oneHertz * Random.Range(7, 14));
@@ -298,7 +298,7 @@ public class md_rain_sine : MonoBehaviour {
 
             else
 
-            if (wordSelect == 1)
+            if (pitchDirection == 1)
             {
                 pitchInc = oneHertz * Random.Range(7, 14);
             }
@@ -380,9 +380,9 @@ public class md_rain_sine : MonoBehaviour {
 
 
 
-            int wordSelect = Random.Range(0, 2);
+            int pitchDirection = Random.Range(0, 2);
 
-            if (wordSelect == 0)
+            if (pitchDirection == 0)
             {
 
                 pitchInc = -(oneHertz * Random.Range(7, 14));
@@ -390,7 +390,7 @@ public class md_rain_sine : MonoBehaviour {
 
             else
 
-            if (wordSelect == 1)
+            if (pitchDirection == 1)
             {
                 pitchInc = oneHertz * Random.Range(7, 14);
             }
@@ -480,9 +480,9 @@ public class md_rain_sine : MonoBehaviour {
 
 
 
-            int wordSelect = Random.Range(0, 2);
+            int pitchDirection = Random.Range(0, 2);
 
-            if (wordSelect == 0)
+            if (pitchDirection == 0)
             {
 
                 pitchInc = -(oneHertz * Random.Range(7, 14));
@@ -490,7 +490,7 @@ public class md_rain_sine : MonoBehaviour {
 
             else
 
-            if (wordSelect == 1)
+            if (pitchDirection == 1)
             {
                 pitchInc = oneHertz * Random.Range(7, 14);
             }
