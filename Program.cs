@@ -1,4 +1,4 @@
-// The start: it does the host's part that Unity plays for the scripts in src/. It builds the scene,
+// Runs the piece in Unity's place: it does the host's part for the scripts in src/. It builds the scene,
 // calls Start, then Update about 60 times a second, and passes on the keys typed on standard input.
 using System.Collections.Concurrent;
 using System.Diagnostics;
@@ -48,7 +48,7 @@ public static class Program
         while (reader.IsAlive || !typed.IsEmpty)
         {
             KeyCode key;
-            Step(scene, (float)clock.Elapsed.TotalSeconds, typed.TryDequeue(out key) ? key : (KeyCode?)null);
+            Step(scene, (float)clock.Elapsed.TotalSeconds, typed.TryDequeue(out key) ? key : null);
             Thread.Sleep(1000 / 60);
         }
     }

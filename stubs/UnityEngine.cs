@@ -1,4 +1,4 @@
-// A plain stand-in for the parts of Unity's engine API that the scripts in src/ and the start call.
+// A plain stand-in for the parts of Unity's engine API that the scripts in src/ and Program.cs call.
 // Unity, their host, is not rebuilt here: this keeps components, the frame clock, the playback
 // position and the keys, and plays no sound, as there is no audio device.
 using System.Collections;
@@ -112,7 +112,7 @@ namespace UnityEngine
 
     public static class Input
     {
-        // The key that the start reports released in this frame, if any.
+        // The key that Program reports released in this frame, if any.
         internal static KeyCode? released;
 
         public static bool GetKeyUp(KeyCode key)

@@ -23,7 +23,7 @@ public class PieceTests
         voices = scene.GetComponents<AudioSource>();
     }
 
-    // Runs frames at 60 a second through the start's frame step; the key is released in the first.
+    // Runs frames at 60 a second through Program's frame step; the key is released in the first.
     private void Run(int frames, KeyCode? key = null)
     {
         for (int i = 0; i < frames; i++)
